@@ -174,17 +174,19 @@ void CX_CarSetRearTyreType(Car *c, int type, float width, float profile)
     c->wheels[c->rear[0]].width = c->wheels[c->rear[1]].width = width;
 }
 
-void CX_CarSetEngineTorqueCurveNumSamples(Car *c, int n) { c->torqueSamples = n < MAX_SAMPLES ? n : MAX_SAMPLES; }
+static int sampleCount(int n) { return n < 0 ? 0 : n < MAX_SAMPLES ? n : MAX_SAMPLES; }
 
-void CX_CarSetEngineTorqueCurveSample(Car *c, int i, float rpm, float torque)
+static void setSample(float *xs, float *ys, int count, int i, float x, float y)
 {
-    if (i >= 0 && i < c->torqueSamples)
+    if (i >= 0 && i < count)
     {
-        c->torqueRpm[i] = rpm;
-        c->torque[i] = torque;
+        xs[i] = x;
+        ys[i] = y;
     }
 }
 
+void CX_CarSetEngineTorqueCurveNumSamples(Car *c, int n) { c->torqueSamples = sampleCount(n); }
+void CX_CarSetEngineTorqueCurveSample(Car *c, int i, float rpm, float torque) { setSample(c->torqueRpm, c->torque, c->torqueSamples, i, rpm, torque); }
 void CX_CarSetEngineTorqueCurveFinalize(Car *c) {}
 
 void CX_CarSetEngineMaxTorque(Car *c, float torque, float rpm)
@@ -193,17 +195,8 @@ void CX_CarSetEngineMaxTorque(Car *c, float torque, float rpm)
     CX_CarSetEngineTorqueCurveSample(c, 0, rpm, torque);
 }
 
-void CX_CarSetClutchMapCurveNumSamples(Car *c, int n) { c->clutchSamples = n < MAX_SAMPLES ? n : MAX_SAMPLES; }
-
-void CX_CarSetClutchMapCurveSample(Car *c, int i, float pedal, float remap)
-{
-    if (i >= 0 && i < c->clutchSamples)
-    {
-        c->clutchPedal[i] = pedal;
-        c->clutchRemap[i] = remap;
-    }
-}
-
+void CX_CarSetClutchMapCurveNumSamples(Car *c, int n) { c->clutchSamples = sampleCount(n); }
+void CX_CarSetClutchMapCurveSample(Car *c, int i, float pedal, float remap) { setSample(c->clutchPedal, c->clutchRemap, c->clutchSamples, i, pedal, remap); }
 void CX_CarSetClutchMapCurveFinalize(Car *c) {}
 
 void CX_CarSetGearRatio(Car *c, int i, float ratio)

@@ -343,6 +343,7 @@ static Quat rotationOf(const float *m)
 void CX_CarUpdateWheels(Car *c, const Mat4 *localToWorld)
 {
     const float *m = localToWorld->m;
+    Quat rotation = rotationOf(m);
     for (int i = 0; i < 4; ++i)
     {
         Wheel *w = &c->wheels[i];
@@ -352,7 +353,7 @@ void CX_CarUpdateWheels(Car *c, const Mat4 *localToWorld)
         else
             s = (Vec3){ s.x - m[4] * w->maxSpringLen, s.y - m[5] * w->maxSpringLen, s.z - m[6] * w->maxSpringLen };
         w->position = s;
-        w->rotation = rotationOf(m);
+        w->rotation = rotation;
     }
 }
 

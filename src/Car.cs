@@ -479,8 +479,11 @@ namespace PelvaLix
         public void SetSurfaceMaterial(float friction, float roll)
         {
             // Once set, this material replaces whatever the ray tracer reports for every wheel
-            // contact (see PreSimulation).
-            surfaceMaterial = gameObject.AddComponent<Material>();
+            // contact (see PreSimulation). Later calls retune the same material.
+            if (surfaceMaterial == null)
+            {
+                surfaceMaterial = gameObject.AddComponent<Material>();
+            }
             surfaceMaterial.friction = friction;
             surfaceMaterial.rollFriction = roll;
         }

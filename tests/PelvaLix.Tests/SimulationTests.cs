@@ -64,6 +64,8 @@ public class SimulationTests
         car.SetSurfaceMaterial(2, 0.5f);
         Step();
         Assert.Equal(2, wheel.material.friction);
+        car.SetSurfaceMaterial(3, 0.5f);
+        Assert.Equal(3, car.GetComponent<Material>().friction);
 
         car.SetRayTracer(new DefaultRayTracer(1 << 4));
         Step();

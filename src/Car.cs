@@ -1,5 +1,4 @@
 using UnityEngine;
-using PelvaLix;
 
 namespace PelvaLix
 {
@@ -898,7 +897,7 @@ namespace PelvaLix
             // degrees per second. 10 m/s at deltaTime 0.02 turns the wheel 28° per frame.
             if (Time.timeScale < 0.9)
             {
-				wheelTransform.Rotate(Velocity.magnitude * 140.0f * Time.deltaTime, 0.0f, 0.0f);
+                wheelTransform.Rotate(Velocity.magnitude * WHEELS_ANGULAR_VELOCITY_COEF * Time.deltaTime, 0.0f, 0.0f);
             }
             else
             {

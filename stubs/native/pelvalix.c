@@ -1,5 +1,5 @@
 /* Stand-in for the native vehicle simulation library (not the real one): it keeps what is set and
-   returns it, and does the few plain computations that DESIGN.md names. No tyre or engine model. */
+   returns it, and does the few plain computations that the scripts rely on. No tyre or engine model. */
 #include <math.h>
 #include <stdlib.h>
 
